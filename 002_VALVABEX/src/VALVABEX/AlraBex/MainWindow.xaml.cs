@@ -3,10 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
 
 namespace VALVABEX.AlraBex
 {
@@ -66,6 +68,98 @@ namespace VALVABEX.AlraBex
 
 
         public SearchDataC sData;
+
+        private DispatcherTimer ScanTimer;
+
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            Global.SetLanguageDictionary(this);
+
+            sData = new SearchDataC();
+            dgHosts.ItemsSource = sData;
+
+            // A negative position or zero size means no geometry was saved yet.
+            if ((Options.WTop >= 0) && (Options.WLeft >= 0) && (Options.WHeight > 0) && (Options.WWidth > 0))
+            {
+                Top = Options.WTop;
+                Left = Options.WLeft;
+                Height = Options.WHeight;
+                Width = Options.WWidth;
+            }
+            if (Options.Maximized) WindowState = WindowState.Maximized;
+
+            ScanTimer = new DispatcherTimer();
+            ScanTimer.Interval = TimeSpan.FromMilliseconds(500);
+            ScanTimer.Tick += ScanTimer_Tick;
+        }
+
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            Options.Maximized = (WindowState == WindowState.Maximized);
+            Options.WTop = RestoreBounds.Top;
+            Options.WLeft = RestoreBounds.Left;
+            Options.WHeight = RestoreBounds.Height;
+            Options.WWidth = RestoreBounds.Width;
+            Options.WriteOptionsFile();
+        }
+
+
+        private void Scan_Click(object sender, RoutedEventArgs e)
+        {
+            if (dlnet.Running) return;
+
+            IPAddress mask = null;
+            foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+                foreach (UnicastIPAddressInformation ua in ni.GetIPProperties().UnicastAddresses)
+                    if (ua.Address.ToString() == Options.sInterface) mask = ua.IPv4Mask;
+            if (mask == null) return;
+
+            // The network address under the mask, and how many host addresses follow it.
+            byte[] bAddr = dlnet.CovertIPAddress(Options.sInterface);
+            byte[] bMask = mask.GetAddressBytes();
+            long lHosts = 0;
+            for (int i = 0; i < 4; i++)
+            {
+                bAddr[i] &= bMask[i];
+                lHosts = (lHosts << 8) | (byte)~bMask[i];
+            }
+
+            string sFirst = dlnet.increment_address(dlnet.ConvertIPAddress(bAddr));
+            dlnet.Scan(sFirst, (int)Math.Min(Math.Max(lHosts - 1, 0), dlnet.MAX_HOST));
+            ScanTimer.Start();
+        }
+
+
+        private void ScanTimer_Tick(object sender, EventArgs e)
+        {
+            // Read before the refresh, so the last refresh shows the finished scan.
+            bool bRunning = dlnet.Running;
+            RefreshTable(false);
+            if (!bRunning) ScanTimer.Stop();
+        }
+
+
+        private void Settings_Click(object sender, RoutedEventArgs e)
+        {
+            SettingsWnd wnd = new SettingsWnd();
+            wnd.Owner = this;
+            if (wnd.ShowDialog() == true)
+            {
+                Options.sInterface = wnd.SelectedInterface;
+                Options.WriteOptionsFile();
+            }
+        }
+
+
+        private void Info_Click(object sender, RoutedEventArgs e)
+        {
+            InfoWnd wnd = new InfoWnd();
+            wnd.Owner = this;
+            wnd.ShowDialog();
+        }
 
 
 

@@ -3,6 +3,8 @@ using System;
 
 using System.Runtime.InteropServices;
 using System.Net;
+using System.Text;
+using System.Threading;
 
 namespace VALVABEX.AlraBex
 {
@@ -59,7 +61,84 @@ namespace VALVABEX.AlraBex
         
 
         public static int FinishCount;
-        
+
+        /// <summary>
+        /// Threads of one scan, the CheckHostExist timeout in milliseconds, and the size of the
+        /// buffer GetHostName writes into (the native side writes at most that many bytes).
+        /// </summary>
+        public const int SCAN_THREADS = 4;
+        public const int SCAN_TIMEOUT = 200;
+        public const int HOSTNAME_LEN = 256;
+
+        private static readonly object ScanLock = new object();
+
+
+        /// <summary>
+        /// Starts a scan of Count addresses (at most MAX_HOST) from FirstAddress on background
+        /// threads; hosts that answer go into a fresh ListScan, and Running stays true until the
+        /// last thread ends.
+        /// </summary>
+        public static void Scan(string FirstAddress, int Count)
+        {
+            string[] Addresses = new string[Count];
+            string sAddr = FirstAddress;
+            for (int i = 0; i < Count; i++)
+            {
+                Addresses[i] = sAddr;
+                sAddr = increment_address(sAddr);
+            }
+
+            ListScan = new ScanList[MAX_HOST];
+            ScanPointer = 0;
+            FinishCount = 0;
+            Running = true;
+
+            for (int t = 0; t < SCAN_THREADS; t++)
+            {
+                int iFirst = t;
+                Thread th = new Thread(() => ScanThread(Addresses, iFirst));
+                th.IsBackground = true;
+                th.Start();
+            }
+        }
+
+
+        private static void ScanThread(string[] Addresses, int iFirst)
+        {
+            for (int i = iFirst; i < Addresses.Length; i += SCAN_THREADS)
+            {
+                byte[] bIPAddr = CovertIPAddress(Addresses[i]);
+                if (!CheckHostExist(ref bIPAddr[0], SCAN_TIMEOUT)) continue;
+
+                ScanList entry = new ScanList();
+                entry.IPAddress = Addresses[i];
+
+                bool bFound = false;
+                UInt64 uiMAC = HostExistARP(ref bIPAddr[0], ref bFound);
+                entry.MAC = bFound ? BitConverter.ToString(BitConverter.GetBytes(uiMAC), 0, 6) : "";
+
+                byte[] bName = new byte[HOSTNAME_LEN];
+                entry.Name = "";
+                if (GetHostName(ref bIPAddr[0], ref bName[0]))
+                {
+                    int iLen = Array.IndexOf(bName, (byte)0);
+                    entry.Name = Encoding.ASCII.GetString(bName, 0, iLen < 0 ? HOSTNAME_LEN : iLen);
+                }
+
+                lock (ScanLock)
+                {
+                    entry.Progressive = (ScanPointer + 1).ToString();
+                    ListScan[ScanPointer] = entry;
+                    ScanPointer++;
+                }
+            }
+
+            lock (ScanLock)
+            {
+                FinishCount++;
+                if (FinishCount == SCAN_THREADS) Running = false;
+            }
+        }
 
         
 

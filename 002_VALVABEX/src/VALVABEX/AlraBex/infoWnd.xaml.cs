@@ -13,6 +13,7 @@ namespace VALVABEX.AlraBex
         public InfoWnd()
         {
             InitializeComponent();
+            Global.SetLanguageDictionary(this);
         }
     }
 }
