@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using VALVABEX.AlraBex;
 using Xunit;
@@ -31,9 +32,10 @@ namespace AlraBex.Tests
         public void AddressesConvertBetweenTextAndBytes()
         {
             Assert.Equal(new byte[] { 127, 0, 10, 20 }, dlnet.CovertIPAddress("127.0.10.20"));
-            // A part above 255 stops the parse: the bytes before it stay, the rest are zero.
-            Assert.Equal(new byte[] { 127, 0, 0, 0 }, dlnet.CovertIPAddress("127.300.1.2"));
+            // A part above 255 is no address.
+            Assert.Throws<FormatException>(() => dlnet.CovertIPAddress("127.300.1.2"));
             Assert.Equal("127.0.10.20", dlnet.ConvertIPAddress(new byte[] { 127, 0, 10, 20 }));
+            Assert.Equal(IPAddress.Parse("127.0.15.255"), dlnet.GetBroadcastAddress(IPAddress.Parse("127.0.10.20"), IPAddress.Parse("255.255.240.0")));
         }
     }
 }

@@ -211,23 +211,9 @@ namespace VALVABEX.AlraBex
 
 
 
-            // Steps the candidate forward from its highest byte down, skipping bytes already at
-            // 255, for at most 256 tries.
+            // The broadcast is the first candidate; at most 256 tries.
             for (int i = 0; i <= 255; i++)
             {
-                if (((byte)(broadCastIpAddress >> 24)) != (byte)255) broadCastIpAddress += 0x1000000;
-                else
-                {
-                    if (((byte)(broadCastIpAddress >> 16)) != (byte)255) broadCastIpAddress += 0x10000;
-                    else
-                    {
-                        if (((byte)(broadCastIpAddress >> 8)) != (byte)255) broadCastIpAddress += 0x100;
-                        else
-                        {
-                            if (((byte)(broadCastIpAddress)) != (byte)255) broadCastIpAddress += 0x1;
-                        }
-                    }
-                }
                 // An all-zero mask skips every check, so the loop runs out and the limited
                 // broadcast is returned.
                 if (!(((byte)mask.Address) == (byte)0 && ((byte)(mask.Address >> 8)) == (byte)0 && ((byte)(mask.Address >> 16)) == (byte)0 && ((byte)(mask.Address >> 24)) == (byte)0))
@@ -251,19 +237,28 @@ namespace VALVABEX.AlraBex
                                         
 
 
-                                        // The returned address comes from the native
-                                        // increment_address applied to the interface address, not
-                                        // from the candidate computed above.
-                                        string sPtr=increment_address(address.ToString());
-                                    
-
-                                        return IPAddress.Parse(sPtr);
+                                        return new IPAddress(BitConverter.GetBytes(broadCastIpAddress));
                                     }
 
                                 }
 
                             }
 
+                        }
+                    }
+                }
+                // Steps the candidate forward from its highest byte down, skipping bytes already at
+                // 255.
+                if (((byte)(broadCastIpAddress >> 24)) != (byte)255) broadCastIpAddress += 0x1000000;
+                else
+                {
+                    if (((byte)(broadCastIpAddress >> 16)) != (byte)255) broadCastIpAddress += 0x10000;
+                    else
+                    {
+                        if (((byte)(broadCastIpAddress >> 8)) != (byte)255) broadCastIpAddress += 0x100;
+                        else
+                        {
+                            if (((byte)(broadCastIpAddress)) != (byte)255) broadCastIpAddress += 0x1;
                         }
                     }
                 }
@@ -293,8 +288,8 @@ namespace VALVABEX.AlraBex
 
             bIPAddr = new byte[LEN_IP_ADDRESS];
 
-            // Any parse failure, such as fewer than four parts or a part above 255, returns the
-            // bytes filled so far with the rest left zero.
+            // Any parse failure, such as fewer than four parts or a part above 255, throws a
+            // FormatException.
             try
             {
                 var DigitsArr = sIPAddr.Split(delimiter);
@@ -303,9 +298,9 @@ namespace VALVABEX.AlraBex
                 bIPAddr[2] = Convert.ToByte(DigitsArr[2]);
                 bIPAddr[3] = Convert.ToByte(DigitsArr[3]);
             }
-            catch
+            catch (Exception ex)
             {
-                return bIPAddr;
+                throw new FormatException("Not an IPv4 address: " + sIPAddr, ex);
 
             }
 
