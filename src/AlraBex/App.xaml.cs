@@ -23,7 +23,7 @@ namespace AlraBex {
             System.Windows.Forms.Application.SetHighDpiMode(
                 System.Windows.Forms.HighDpiMode.PerMonitorV2);
 
-            VALVABEX.AlraBex.Global.InitGlobal();
+            Global.InitGlobal();
 
             // WriteOptionsFile never creates the folder, so it is made here.
             Global.ProgramDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "VALVABEX", "AlraBex");

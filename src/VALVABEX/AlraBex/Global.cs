@@ -50,30 +50,18 @@ namespace VALVABEX.AlraBex
         public static void SetLanguageDictionary(Window _this)
         {
 
-            foreach (object oR in langVal)
+            foreach (KeyValuePair<string, string> oR in langVal)
             {
-                string sKey = (string)((KeyValuePair<string, string>)oR).Key;
+                string sKey = oR.Key;
 
-                {
-                    if (_this.FindResource(sKey) is Button) ((Button)(_this.FindResource(sKey))).Content = ((KeyValuePair<string, string>)oR).Value;
-                    if (_this.FindResource(sKey) is TextBlock) ((TextBlock)(_this.FindResource(sKey))).Text = ((KeyValuePair<string, string>)oR).Value;
-                    if (_this.FindResource(sKey) is Label) ((Label)(_this.FindResource(sKey))).Content = ((KeyValuePair<string, string>)oR).Value;
-                    if (_this.FindResource(sKey) is CheckBox) ((CheckBox)(_this.FindResource(sKey))).Content = ((KeyValuePair<string, string>)oR).Value;
-                    if (_this.FindResource(sKey) is ComboBox) ((ComboBox)(_this.FindResource(sKey))).Text = ((KeyValuePair<string, string>)oR).Value;
-                    if (_this.FindResource(sKey) is TextBox) ((TextBox)(_this.FindResource(sKey))).Text = ((KeyValuePair<string, string>)oR).Value;
-                    if (_this.FindResource(sKey) is Window) ((Window)(_this.FindResource(sKey))).Title = ((KeyValuePair<string, string>)oR).Value;
-
-
-                    if (_this.FindResource(sKey) is DataGridTextColumn) ((DataGridTextColumn)(_this.FindResource(sKey))).Header = ((KeyValuePair<string, string>)oR).Value;
-
-                    
-
-                }
-
-
-
-
-
+                if (_this.FindResource(sKey) is Button) ((Button)(_this.FindResource(sKey))).Content = oR.Value;
+                if (_this.FindResource(sKey) is TextBlock) ((TextBlock)(_this.FindResource(sKey))).Text = oR.Value;
+                if (_this.FindResource(sKey) is Label) ((Label)(_this.FindResource(sKey))).Content = oR.Value;
+                if (_this.FindResource(sKey) is CheckBox) ((CheckBox)(_this.FindResource(sKey))).Content = oR.Value;
+                if (_this.FindResource(sKey) is ComboBox) ((ComboBox)(_this.FindResource(sKey))).Text = oR.Value;
+                if (_this.FindResource(sKey) is TextBox) ((TextBox)(_this.FindResource(sKey))).Text = oR.Value;
+                if (_this.FindResource(sKey) is Window) ((Window)(_this.FindResource(sKey))).Title = oR.Value;
+                if (_this.FindResource(sKey) is DataGridTextColumn) ((DataGridTextColumn)(_this.FindResource(sKey))).Header = oR.Value;
             }// foreach
 
 

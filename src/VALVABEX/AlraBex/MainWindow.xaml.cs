@@ -1,4 +1,3 @@
-using VALVABEX.AlraBex;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

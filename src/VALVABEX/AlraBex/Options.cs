@@ -6,8 +6,6 @@ using System.IO;
 using System.Xml.Linq;
 using System.Windows;
 
-using VALVABEX.AlraBex;
-
 namespace VALVABEX.AlraBex
 {
     public static class Options
@@ -97,13 +95,13 @@ namespace VALVABEX.AlraBex
                     if (tElement.Name == "Language") { Language = (string)tElement ; continue; }
                     // The invariant culture makes the decimal separator a dot regardless of the
                     // system locale.
-                    if (tElement.Name == "WindowTop") { WTop = (double)Convert.ToDouble((string)tElement, CultureInfo.InvariantCulture); continue; }
-                    if (tElement.Name == "WindowLeft") { WLeft = (double)Convert.ToDouble((string)tElement, CultureInfo.InvariantCulture); continue; }
-                    if (tElement.Name == "WindowHeight") { WHeight = (double)Convert.ToDouble((string)tElement, CultureInfo.InvariantCulture); continue; }
-                    if (tElement.Name == "WindowWidth") { WWidth = (double)Convert.ToDouble((string)tElement, CultureInfo.InvariantCulture); continue; }
-                    if (tElement.Name == "WindowMaximize") { Maximized = (bool)Convert.ToBoolean((string)tElement); continue; }
-                    if (tElement.Name == "Interface") { sInterface = (string)(string)tElement; continue; }
-                    if (tElement.Name == "BroadcastGlobal") { BroadcastGlobal = (bool)Convert.ToBoolean((string)tElement); continue; }
+                    if (tElement.Name == "WindowTop") { WTop = Convert.ToDouble((string)tElement, CultureInfo.InvariantCulture); continue; }
+                    if (tElement.Name == "WindowLeft") { WLeft = Convert.ToDouble((string)tElement, CultureInfo.InvariantCulture); continue; }
+                    if (tElement.Name == "WindowHeight") { WHeight = Convert.ToDouble((string)tElement, CultureInfo.InvariantCulture); continue; }
+                    if (tElement.Name == "WindowWidth") { WWidth = Convert.ToDouble((string)tElement, CultureInfo.InvariantCulture); continue; }
+                    if (tElement.Name == "WindowMaximize") { Maximized = Convert.ToBoolean((string)tElement); continue; }
+                    if (tElement.Name == "Interface") { sInterface = (string)tElement; continue; }
+                    if (tElement.Name == "BroadcastGlobal") { BroadcastGlobal = Convert.ToBoolean((string)tElement); continue; }
                  
 
 

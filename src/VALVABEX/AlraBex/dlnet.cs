@@ -265,18 +265,15 @@ namespace VALVABEX.AlraBex
             }
 
             // Fallback when no candidate passed within 256 steps.
-            return IPAddress.Parse( "255.255.255.255");
+            return IPAddress.Broadcast;
 
         }
 
 
         public static string ConvertIPAddress(byte[] bIPAddr)
         {
-            string sIPAddr;
-
             // Needs at least four bytes; a shorter array throws IndexOutOfRangeException.
-            sIPAddr = string.Format("{0}.{1}.{2}.{3}", bIPAddr[0], bIPAddr[1], bIPAddr[2], bIPAddr[3]);
-            return sIPAddr;
+            return string.Format("{0}.{1}.{2}.{3}", bIPAddr[0], bIPAddr[1], bIPAddr[2], bIPAddr[3]);
 
         }
 
