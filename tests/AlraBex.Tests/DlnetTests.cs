@@ -31,9 +31,9 @@ namespace AlraBex.Tests
         [Fact]
         public void AddressesConvertBetweenTextAndBytes()
         {
-            Assert.Equal(new byte[] { 127, 0, 10, 20 }, dlnet.CovertIPAddress("127.0.10.20"));
+            Assert.Equal(new byte[] { 127, 0, 10, 20 }, dlnet.ConvertIPAddressToBytes("127.0.10.20"));
             // A part above 255 is no address.
-            Assert.Throws<FormatException>(() => dlnet.CovertIPAddress("127.300.1.2"));
+            Assert.Throws<FormatException>(() => dlnet.ConvertIPAddressToBytes("127.300.1.2"));
             Assert.Equal("127.0.10.20", dlnet.ConvertIPAddress(new byte[] { 127, 0, 10, 20 }));
             Assert.Equal(IPAddress.Parse("127.0.15.255"), dlnet.GetBroadcastAddress(IPAddress.Parse("127.0.10.20"), IPAddress.Parse("255.255.240.0")));
         }

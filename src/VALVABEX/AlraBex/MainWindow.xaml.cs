@@ -117,7 +117,7 @@ namespace VALVABEX.AlraBex
             if (mask == null) return;
 
             // The network address under the mask, and how many host addresses follow it.
-            byte[] bAddr = dlnet.CovertIPAddress(Options.sInterface);
+            byte[] bAddr = dlnet.ConvertIPAddressToBytes(Options.sInterface);
             byte[] bMask = mask.GetAddressBytes();
             long lHosts = 0;
             for (int i = 0; i < 4; i++)

@@ -79,14 +79,14 @@ namespace VALVABEX.AlraBex
             {
 
 
-                XDocument TagElement = XDocument.Load(configPath);
+                XDocument xmlDoc = XDocument.Load(configPath);
 
 
 
 
                 // Descendants walks every level, so a matching element name nested anywhere is
                 // read too.
-                IEnumerable<XElement> el = TagElement.Root.Descendants();
+                IEnumerable<XElement> el = xmlDoc.Root.Descendants();
 
 
                 foreach (XElement tElement in el)

@@ -107,7 +107,7 @@ namespace VALVABEX.AlraBex
         {
             for (int i = iFirst; i < Addresses.Length; i += SCAN_THREADS)
             {
-                byte[] bIPAddr = CovertIPAddress(Addresses[i]);
+                byte[] bIPAddr = ConvertIPAddressToBytes(Addresses[i]);
                 if (!CheckHostExist(ref bIPAddr[0], SCAN_TIMEOUT)) continue;
 
                 ScanList entry = new ScanList();
@@ -277,7 +277,7 @@ namespace VALVABEX.AlraBex
 
         }
 
-        public static byte[] CovertIPAddress(string sIPAddr)
+        public static byte[] ConvertIPAddressToBytes(string sIPAddr)
         {
             byte[] bIPAddr;
             const Int32 LEN_IP_ADDRESS = 4;
