@@ -40,9 +40,6 @@ namespace VALVABEX.AlraBex
 
         }
 
-
-
-
         /// <summary>
         /// FindResource throws ResourceNotFoundException when a key in langVal has no matching
         /// resource in the window, so every language key must exist there.

@@ -51,16 +51,11 @@ namespace VALVABEX.AlraBex
 
                 this.Add(d);
 
-
-
             }
 
         }
 
     }
-
-
-
 
     public partial class MainWindow : Window
     {
@@ -160,9 +155,6 @@ namespace VALVABEX.AlraBex
             wnd.ShowDialog();
         }
 
-
-
-
         public void RefreshTable(bool reloadData)
         {
 
@@ -183,8 +175,6 @@ namespace VALVABEX.AlraBex
                     // Loopback entries are left out of the table.
                     if (dlnet.ListScan[i].IPAddress == "127.0.0.1")
                         continue;
-
-                       
 
                     sr.sIpAddr = dlnet.ListScan[i].IPAddress;
                     sr.sName = dlnet.ListScan[i].Name;

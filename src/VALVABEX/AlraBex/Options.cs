@@ -23,10 +23,6 @@ namespace VALVABEX.AlraBex
 
         public static bool BroadcastGlobal;
 
-
-        
-
-
         /// <summary>
         /// A negative position and zero size mark that no saved window geometry exists yet.
         /// </summary>
@@ -48,13 +44,7 @@ namespace VALVABEX.AlraBex
 
             BroadcastGlobal = false;
 
-
-
-
-
         }
-
-
 
         public static bool ReadOptionsFile()
         {
@@ -81,9 +71,6 @@ namespace VALVABEX.AlraBex
 
                 XDocument xmlDoc = XDocument.Load(configPath);
 
-
-
-
                 // Descendants walks every level, so a matching element name nested anywhere is
                 // read too.
                 IEnumerable<XElement> el = xmlDoc.Root.Descendants();
@@ -102,21 +89,8 @@ namespace VALVABEX.AlraBex
                     if (tElement.Name == "WindowMaximize") { Maximized = Convert.ToBoolean((string)tElement); continue; }
                     if (tElement.Name == "Interface") { sInterface = (string)tElement; continue; }
                     if (tElement.Name == "BroadcastGlobal") { BroadcastGlobal = Convert.ToBoolean((string)tElement); continue; }
-                 
-
-
-
-
-
-
-
-
-
-
 
                 }
-
-
 
             }
             catch (Exception e)
@@ -126,9 +100,6 @@ namespace VALVABEX.AlraBex
                 // failure plus defaults, and the method still returns true.
                 File.Delete(configPath);
                 WriteOptionsFile();
-
-
-
 
             }
 
@@ -141,25 +112,9 @@ namespace VALVABEX.AlraBex
 
             string configPath = ProgramDataPath + @"\" + "options.xml";
 
-
-
-
             // Returns false without writing when the folder is missing; the folder is never
             // created here.
             if (!Directory.Exists(ProgramDataPath)) return false;
-
-
-
-
-
-
-
-
-
-
-
-
-
 
             XElement xmlBody = new XElement("Root",
 
@@ -175,23 +130,9 @@ namespace VALVABEX.AlraBex
 
                     );
 
-
-
-
             XDocument xmlDoc = new XDocument(new XComment("PelmeMex Finder - Options"), xmlBody);
 
-
-
-
-
-
             xmlDoc.Save(configPath);
-
-
-
-
-
-
 
             return true;
         }

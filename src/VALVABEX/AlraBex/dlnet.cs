@@ -11,8 +11,6 @@ namespace VALVABEX.AlraBex
     public static class dlnet
     {
 
-
-
         [StructLayout(LayoutKind.Sequential,CharSet = CharSet.Unicode)]
         struct EthInterfaces
         {
@@ -40,9 +38,6 @@ namespace VALVABEX.AlraBex
             public string MAC;
         }
 
-
-
-
         /// <summary>
         /// Upper bound on hosts one scan can hold in ListScan.
         /// </summary>
@@ -57,8 +52,6 @@ namespace VALVABEX.AlraBex
         public static int ScanPointer;
 
         public static bool Running;
-
-        
 
         public static int FinishCount;
 
@@ -140,9 +133,6 @@ namespace VALVABEX.AlraBex
             }
         }
 
-        
-
-
         [DllImport("dlnet.dll")]
         public static extern void InitLib();
         [DllImport("dlnet.dll")]
@@ -196,8 +186,6 @@ namespace VALVABEX.AlraBex
         [DllImport("dlnet.dll")]
         public static extern string increment_address(string address_string);
 
-        
-
         public static IPAddress GetBroadcastAddress(IPAddress address, IPAddress mask)
         {
 
@@ -206,10 +194,6 @@ namespace VALVABEX.AlraBex
             uint ipAddress = BitConverter.ToUInt32(address.GetAddressBytes(), 0);
             uint ipMaskV4 = BitConverter.ToUInt32(mask.GetAddressBytes(), 0);
             uint broadCastIpAddress = ipAddress | ~ipMaskV4;
-
-
-
-
 
             // The broadcast is the first candidate; at most 256 tries.
             for (int i = 0; i <= 255; i++)
@@ -231,11 +215,6 @@ namespace VALVABEX.AlraBex
                                 {
                                     if (((((byte)mask.Address) & ((byte)(broadCastIpAddress))) == (byte)((byte)address.Address & (byte)mask.Address)))
                                     {
-
-
-
-                                        
-
 
                                         return new IPAddress(BitConverter.GetBytes(broadCastIpAddress));
                                     }
@@ -304,17 +283,6 @@ namespace VALVABEX.AlraBex
             return bIPAddr;
         }
 
-
-
-
-
-
-
-
-
     }
-
-
-
 
 }

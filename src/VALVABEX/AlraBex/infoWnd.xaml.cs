@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-
-
 namespace VALVABEX.AlraBex
 {
     public partial class InfoWnd : Window
